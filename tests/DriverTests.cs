@@ -164,6 +164,8 @@ public class DriverTests : IDisposable {
 		Assert.Equal(new byte[] { 7, 8, 9 }, buffer[46..49]);
 		Assert.Equal(1, ReadMonitor(b, buffer, 100));
 		Assert.Equal(6, buffer[46]);
+		Ok(Eth.Stop_Rcv_ETH(b));
+		Ok(Send(a, port, 5));
 		Assert.Equal(0, ReadMonitor(b, buffer, 100));
 	}
 
