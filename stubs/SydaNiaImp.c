@@ -365,8 +365,9 @@ int16_t ETH(Create_Frame_ETH)(uint16_t handle, Ethernet_FRAME *BusList) {
 
 /* An ARP request goes to every module; a reply goes to the MAC address that asked. */
 static int16_t put_arp(Module *m, uint16_t op, uint32_t dstHi, uint32_t dstLo, uint32_t srcIP, uint32_t dstIP) {
-	uint32_t hi = (uint32_t)(local_mac(m) >> 16);
-	uint16_t lo = (uint16_t)local_mac(m);
+	uint64_t mac = local_mac(m);
+	uint32_t hi = (uint32_t)(mac >> 16);
+	uint16_t lo = (uint16_t)mac;
 	ARPpacket a = { op == 1 ? 0xFFFFFFFF : dstHi, op == 1 ? 0xFFFF : dstLo, hi, lo, 0x0806, 1, 0x0800, 6, 4, op,
 		hi, lo, srcIP, dstHi, (uint16_t)dstLo, dstIP };
 	return put(m, &a, 0, 0, 0);
